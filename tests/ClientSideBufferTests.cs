@@ -34,6 +34,7 @@ namespace Interfaces11.Tests
 
             Assert.NotSame(buffer, copy);
             Assert.Same(buffer.ClientBuffer, copy.ClientBuffer);
+            Assert.Equal(buffer, copy);
             Assert.Equal("ClientSideBuffer: DataFormat = System.Double[], DataLength = 4, DataOffset = 1, ClientBufferOffset = 2, "
                 + "FeldsparChannel = 3, SweptDetector = 5, CaptureID = " + id + ", IPAddress = localhost, SocketNumber = 5025, "
                 + "ImageTrace = LowSide, DetectorTrace = MaxHold", copy.ToString());
@@ -50,6 +51,8 @@ namespace Interfaces11.Tests
             data.AddBuffer(new ClientSideBuffer(new ArraySegmentEx<float>(new float[10], 2, 6), 6, 2, 0, 1, 2, id));
             data.AddBuffer(new ClientSideBuffer(new Bin[2], 2, 0, 0, 1, 2, id));
             data.AddBuffer(new ClientSideBuffer(new List<int> { 7, 8 }, 2, 0, 0, 1, 2, id));
+            data.AddBuffer(new ClientSideBuffer(new int[3], 3, 0, 0, 1, 2, id));
+            data.AddBuffer(new ClientSideBuffer(new string[2], 2, 0, 0, 1, 2, id));
 
             BinaryFormatter formatter = new BinaryFormatter();
             MemoryStream stream = new MemoryStream();
@@ -57,7 +60,7 @@ namespace Interfaces11.Tests
             stream.Position = 0;
             DataMarshallingObject received = (DataMarshallingObject)formatter.Deserialize(stream);
 
-            Assert.Equal(4, received.ClientBuffers.Count);
+            Assert.Equal(6, received.ClientBuffers.Count);
             double[] receivedDoubles = Assert.IsType<double[]>(received.GetBuffer(0).ClientBuffer);
             Assert.NotSame(doubles, receivedDoubles);
             Assert.Equal(new double[3], receivedDoubles);
@@ -65,6 +68,8 @@ namespace Interfaces11.Tests
             Bin[] bins = Assert.IsType<Bin[]>(received.GetBuffer(2).ClientBuffer);
             Assert.All(bins, bin => Assert.True(bin.m_Constructed));
             Assert.Equal(new List<int> { 7, 8 }, received.GetBuffer(3).ClientBuffer);
+            Assert.Equal(new int[3], received.GetBuffer(4).ClientBuffer);
+            Assert.Equal(new string[2], received.GetBuffer(5).ClientBuffer);
             Assert.Equal(data.GetBuffer(0).ToString(), received.GetBuffer(0).ToString());
             Assert.Equal(data.GetBuffer(2).ToString(), received.GetBuffer(2).ToString());
         }

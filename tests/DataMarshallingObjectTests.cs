@@ -30,6 +30,7 @@ namespace Interfaces11.Tests
             Assert.Throws<Exception>(() => clone.RemoveBuffer(1));
             clone.ClearBuffers();
             Assert.Empty(clone.ClientBuffers);
+            Assert.Equal(new[] { first, second }, data.ClientBuffers);
         }
 
         [Fact]

@@ -388,11 +388,12 @@ namespace Agilent.SAPhysics.DataMarshalling
                         m_ClientBuffer = arrClientBuffer;
 
                         //Now create every component element across the entire
-                        //array, otherwise it is returned with nulled elements.
-                        System.Reflection.ConstructorInfo[] ci = tup.Item1.GetElementType().GetConstructors();
-                        for (int i = 0; i < tup.Item2; i++)
+                        //array when its type has a parameterless constructor,
+                        //otherwise it is returned with default elements.
+                        System.Reflection.ConstructorInfo ci = tup.Item1.GetElementType().GetConstructor(Type.EmptyTypes);
+                        for (int i = 0; (ci != null) && (i < tup.Item2); i++)
                         {
-                            Object retval = ci[0].Invoke(null);
+                            Object retval = ci.Invoke(null);
                             arrClientBuffer.SetValue(retval, i);
                         }
                         return;
@@ -422,7 +423,7 @@ namespace Agilent.SAPhysics.DataMarshalling
                 Boolean b8 = String.Equals(this.m_IPAddress, clientSideBufferObject.m_IPAddress);
                 Boolean b9 = this.m_ImageTrace == clientSideBufferObject.m_ImageTrace;
                 Boolean b10 = this.m_DetectorTrace == clientSideBufferObject.m_DetectorTrace;
-                return (base.Equals(obj) && b0 && b1 && b2 && b3 && b4 && b5 && b6 && b7 && b8 && b9 && b10);
+                return (b0 && b1 && b2 && b3 && b4 && b5 && b6 && b7 && b8 && b9 && b10);
             }
             else
                 return (false);
@@ -430,7 +431,7 @@ namespace Agilent.SAPhysics.DataMarshalling
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (m_CaptureID.GetHashCode());
         }
         #endregion
     }

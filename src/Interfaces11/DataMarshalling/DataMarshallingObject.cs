@@ -107,14 +107,14 @@ namespace Agilent.SAPhysics.DataMarshalling
 
         public object Clone()
         {
-            DataMarshallingObject _this = this;
-            //Replaces the buffers with deep copies of themselves.
+            DataMarshallingObject _this = (DataMarshallingObject)MemberwiseClone();
+            //The copy holds deep copies of the buffers.
             List<ClientSideBuffer> clonedClientBuffers = new List<ClientSideBuffer>();
             for (int i = 0; i < m_ClientBuffers.Count; i++)
             {
                 clonedClientBuffers.Add(m_ClientBuffers[i].Clone() as ClientSideBuffer);
             }
-            m_ClientBuffers = clonedClientBuffers;
+            _this.m_ClientBuffers = clonedClientBuffers;
             return _this;
        }
 
