@@ -181,9 +181,9 @@ namespace Agilent.SAPhysics.DataMarshalling
 
         //---Constructor----
 
-        private EventShim(DataConsumedEventHandler DataConsumedEventHandler)
+        private EventShim(DataConsumedEventHandler dataConsumedEvent)
         {
-            m_DataConsumedEvent += DataConsumedEventHandler;
+            m_DataConsumedEvent += dataConsumedEvent;
         }
 
         //---Methods----
