@@ -228,7 +228,7 @@ namespace Agilent.SAPhysics.DataMarshalling
             // required
             try
             {
-                m_ClientBuffer = (Object)info.GetValue("ClientSideBuffer+m_ClientBuffer", typeof(Object));
+                m_ClientBuffer = info.GetValue("ClientSideBuffer+m_ClientBuffer", typeof(Object));
             }
             catch
             {
@@ -363,7 +363,7 @@ namespace Agilent.SAPhysics.DataMarshalling
         [System.Runtime.Serialization.OnDeserialized]
         void ClientBufferFixup(System.Runtime.Serialization.StreamingContext context)
         {
-            if ((m_ClientBuffer != null))
+            if (m_ClientBuffer != null)
             {
                 if (m_ClientBuffer.GetType().Equals(typeof(Tuple<Type, int>)))
                 {
@@ -372,14 +372,12 @@ namespace Agilent.SAPhysics.DataMarshalling
                     Tuple<Type, int> tup = (Tuple<Type, int>)m_ClientBuffer;
                     if (tup.Item1.GetElementType().Equals(typeof(double)))
                     {
-                        double[] arr = new double[tup.Item2];
-                        m_ClientBuffer = arr;
+                        m_ClientBuffer = new double[tup.Item2];
                         return;
                     }
                     else if (tup.Item1.GetElementType().Equals(typeof(float)))
                     {
-                        float[] arr = new float[tup.Item2];
-                        m_ClientBuffer = arr;
+                        m_ClientBuffer = new float[tup.Item2];
                         return;
                     }
                     else
@@ -393,8 +391,7 @@ namespace Agilent.SAPhysics.DataMarshalling
                         System.Reflection.ConstructorInfo ci = tup.Item1.GetElementType().GetConstructor(Type.EmptyTypes);
                         for (int i = 0; (ci != null) && (i < tup.Item2); i++)
                         {
-                            Object retval = ci.Invoke(null);
-                            arrClientBuffer.SetValue(retval, i);
+                            arrClientBuffer.SetValue(ci.Invoke(null), i);
                         }
                         return;
                     }
