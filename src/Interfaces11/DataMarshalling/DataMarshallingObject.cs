@@ -107,15 +107,15 @@ namespace Agilent.SAPhysics.DataMarshalling
 
         public object Clone()
         {
-            DataMarshallingObject _this = (DataMarshallingObject)MemberwiseClone();
+            DataMarshallingObject copy = (DataMarshallingObject)MemberwiseClone();
             //The copy holds deep copies of the buffers.
             List<ClientSideBuffer> clonedClientBuffers = new List<ClientSideBuffer>();
             for (int i = 0; i < m_ClientBuffers.Count; i++)
             {
                 clonedClientBuffers.Add(m_ClientBuffers[i].Clone() as ClientSideBuffer);
             }
-            _this.m_ClientBuffers = clonedClientBuffers;
-            return _this;
+            copy.m_ClientBuffers = clonedClientBuffers;
+            return copy;
        }
 
         public override string ToString()
